@@ -1,0 +1,7 @@
+namespace Galletix.Data.Interfaces
+{
+    public interface IComissionPeriodDAL
+    {
+        int GetCommissionPeriodActive();
+    }
+}
