@@ -1,7 +1,9 @@
 using Dapper;
 using Npgsql;
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using Xunit;
 
 namespace Galletix.Tests
@@ -57,10 +59,26 @@ namespace Galletix.Tests
             connection.Execute(sql, param);
         }
 
-        protected T Scalar<T>(string sql, object param = null)
+        protected List<T> Rows<T>(string sql, object param = null)
         {
             using var connection = new NpgsqlConnection(ConnectionString);
-            return connection.ExecuteScalar<T>(sql, param);
+            return connection.Query<T>(sql, param).ToList();
+        }
+
+        /// <summary>
+        /// Ranges 1 to 8 (RTI rate: the range id in percent), packages 1 to 7, store 1 (10 percent
+        /// wholesale commission), periods 1 (active) and 2, and users 1 to count at the top range and
+        /// package, each sponsored by the next (user k by user k + 1).
+        /// </summary>
+        protected void Network(int count)
+        {
+            Execute(@"INSERT INTO ranges (name, rti_percentage) SELECT 'Rango ' || i, i / 100.0 FROM generate_series(1, 8) i;
+                INSERT INTO package (name) SELECT 'Paquete ' || i FROM generate_series(1, 7) i;
+                INSERT INTO store (name, commission_percentage) VALUES ('Tienda 1', 0.1);
+                INSERT INTO commission_period (name, is_active) VALUES ('Periodo 1', true), ('Periodo 2', false);
+                INSERT INTO users (user_name, names, last_names, range_id, package_id)
+                    SELECT 'user' || i, 'Nombre ' || i, 'Apellido ' || i, 8, 7 FROM generate_series(1, @count) i;
+                UPDATE users SET sponsor_id = user_id + 1 WHERE user_id < @count", new { count });
         }
     }
 }

@@ -67,8 +67,8 @@ public class UserCommissionManager{
         List<UserNetworkForPatronBonus> listUserNetwork = _userCommissionDAL.GetUserNetworkForPatronBonus(purchasesForPatron.UserId, commissionPeriodId);
 
         // Index i is the depth in the upline list and also the key into the level table, so only
-        // the first seven entries (i = 0..6) have a rule; past that TryGetValue leaves bonus null
-        // and reading bonus.RangeId throws.
+        // the first seven entries (i = 0..6) have a rule; the data layer returns no more than seven
+        // sponsors, as past that TryGetValue would leave bonus null.
         for (int i = 0; i < listUserNetwork.Count; i++){
             dictionaryPatronBonus.TryGetValue(i, out var bonus);
 
@@ -152,8 +152,8 @@ public class UserCommissionManager{
         List<UserNetworkForRetirementBonus> listUserNetwork = _userCommissionDAL.GetUserNetworkForRetirementBonus(purchases.UserId, commissionPeriodId);
 
         for (int i = 0; i < listUserNetwork.Count; i++){
-            // Only nine levels (i = 0..8) are defined; a deeper network list gets a null bonus,
-            // and the RangeId read on the next line throws.
+            // Only nine levels (i = 0..8) are defined; the data layer returns no more than nine
+            // sponsors, as a deeper list would get a null bonus here.
             dictionaryRetirement.TryGetValue(i, out var bonus);
 
             // Retirement bonus looks only at range, not package; a member below the level's
