@@ -66,6 +66,16 @@ namespace Galletix.Tests
         }
 
         /// <summary>
+        /// A wallet movement of period 1: an "Ingreso" of type 2 (shared to the user) or a "Salida" of type 3.
+        /// </summary>
+        protected void Movement(int userId, string typeOfMovement, double amount, string status = "Realizado", int daysAgo = 0)
+        {
+            Execute(@"INSERT INTO movement_of_committees (user_id, mapping_type_movement_of_committees_id, type_of_movement, commission_period_id, amount, status, creation_time, creation_user)
+                VALUES (@userId, CASE @typeOfMovement WHEN 'Ingreso' THEN 2 ELSE 3 END, @typeOfMovement, 1, @amount, @status, @creationTime, 1)",
+                new { userId, typeOfMovement, amount, status, creationTime = DateTime.Now.AddDays(-daysAgo) });
+        }
+
+        /// <summary>
         /// Ranges 1 to 8 (RTI rate: the range id in percent), packages 1 to 7, store 1 (10 percent
         /// wholesale commission), periods 1 (active) and 2, and users 1 to count at the top range and
         /// package, each sponsored by the next (user k by user k + 1).

@@ -33,9 +33,9 @@ namespace Galletix.Tests
         public void GetCommissionByUser_ReturnsRowHistoryLevelsAndBalance()
         {
             Network(2);
-            Execute(@"INSERT INTO commission (commission_period_id, user_id, patron_bonus, patron_level2, retirement_bonus, retirement_level9) VALUES (1, 1, 24, 24, 5, 5), (2, 1, 10, 0, 0, 0);
-                INSERT INTO movement_of_committees (user_id, mapping_type_movement_of_committees_id, type_of_movement, amount, status, creation_time, creation_user)
-                VALUES (1, 1, 'Ingreso', 100, 'Realizado', now(), 1), (1, 3, 'Salida', 30, 'Pendiente', now(), 1)");
+            Execute(@"INSERT INTO commission (commission_period_id, user_id, patron_bonus, patron_level2, retirement_bonus, retirement_level9) VALUES (1, 1, 24, 24, 5, 5), (2, 1, 10, 0, 0, 0)");
+            Movement(1, "Ingreso", 100);
+            Movement(1, "Salida", 30, "Pendiente");
 
             var commission = _manager.GetCommissionByUser(new RequestUserCommissionByUser { UserId = 1, CommissionPeriodId = 1 });
 

@@ -11,6 +11,11 @@ namespace Galletix.Data
     /// </summary>
     public abstract class BaseDAL
     {
+        /// <summary>
+        /// A page of a paged list: number is the page, from 1, and size the rows a page.
+        /// </summary>
+        protected const string Page = " LIMIT @size OFFSET (@number - 1) * @size";
+
         private readonly string _connectionString;
 
         static BaseDAL()

@@ -143,7 +143,7 @@ namespace Galletix.Data
 
         public List<UserCommissionForAdmin> GetCommissionForAdmin(RequestUserCommissionForAdmin request)
         {
-            return Query<UserCommissionForAdmin>(SelectCommission + "ORDER BY c.commission_id LIMIT @size OFFSET (@number - 1) * @size", request);
+            return Query<UserCommissionForAdmin>(SelectCommission + "ORDER BY c.commission_id" + Page, request);
         }
 
         public List<UsersWithCommission> GetUsersWithComission(int commissionPeriodId)
