@@ -22,6 +22,8 @@ namespace Galletix.Data
 
         private static readonly string[] PatronColumns = BonusColumns("patron", 7);
         private static readonly string[] RetirementColumns = BonusColumns("retirement", 10);
+        private static readonly string AddPatronBonus = AddBonus(PatronColumns, "@PatronBonus");
+        private static readonly string AddRetirementBonus = AddBonus(RetirementColumns, "@RetirementBonus");
 
         public UserCommissionDAL(string connectionString) : base(connectionString) { }
 
@@ -121,12 +123,12 @@ namespace Galletix.Data
 
         public void UpdatePatronBonusByPeriod(DataForUpdatePatronBonus data)
         {
-            Execute(AddBonus(PatronColumns, "@PatronBonus"), data);
+            Execute(AddPatronBonus, data);
         }
 
         public void UpdateRetirementBonusByPeriod(DataForUpdateRetirementBonus data)
         {
-            Execute(AddBonus(RetirementColumns, "@RetirementBonus"), data);
+            Execute(AddRetirementBonus, data);
         }
 
         public void UpdateRTIBonusByPeriod(int commissionPeriodId)
