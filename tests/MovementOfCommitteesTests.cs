@@ -95,7 +95,7 @@ namespace Galletix.Tests
         }
 
         [Fact]
-        public void ShareMovementOfCommittees_RefusesZeroAndMoreThanTheBalance_CountingPendingWithdrawals()
+        public void ShareMovementOfCommittees_RefusesZeroAndMoreThanTheBalance_CountingPendingWithdrawals_AndSavesNothingWithNoActivePeriod()
         {
             Movement(1, "Ingreso", 100);
             Movement(1, "Salida", 80, "Pendiente");
@@ -103,9 +103,13 @@ namespace Galletix.Tests
 
             var zero = _manager.ShareMovementOfCommittees(new RequestShareMovementOfCommitteesByUser { userId = 1, receivingUserId = 2, amount = 0 });
             var tooMuch = _manager.ShareMovementOfCommittees(new RequestShareMovementOfCommitteesByUser { userId = 1, receivingUserId = 2, amount = 30 });
+            // With no active period the receiver's income can't be saved, so the giver's withdrawal goes too.
+            Execute("UPDATE commission_period SET is_active = false");
+            var noPeriod = _manager.ShareMovementOfCommittees(new RequestShareMovementOfCommitteesByUser { userId = 1, receivingUserId = 2, amount = 10 });
 
             Assert.Equal((false, "El monto ingresado debe ser mayor a cero"), (zero.isSuccess, zero.message));
             Assert.Equal((false, "El monto ingresado es mayor a su comisión actual"), (tooMuch.isSuccess, tooMuch.message));
+            Assert.Equal((false, "Ocurrió un error, intentelo de nuevo porfavor!"), (noPeriod.isSuccess, noPeriod.message));
             Assert.Equal(before, AllMovements());
         }
 

@@ -9,6 +9,7 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Threading.Tasks;
+using System.Transactions;
 
 namespace Galletix.Domain
 {
@@ -99,6 +100,7 @@ namespace Galletix.Domain
                         CreationUser = 1,
                         LastModifierUser = 1
                     };
+                    using var transaction = new TransactionScope();
                     _movementOfCommitteesDAL.SaveMovementOfCommittees(saveMovementOfCommittees);
 
                     var commissionPeriodId = _comissionPeriodDAL.GetCommissionPeriodActive();
@@ -117,6 +119,7 @@ namespace Galletix.Domain
                         CreationUser = 1
                     };
                     _movementOfCommitteesDAL.SaveMovementOfCommitteesForAdmin(request_admin);
+                    transaction.Complete();
                     response.isSuccess = true;
                 }
                 else
