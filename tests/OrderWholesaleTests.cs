@@ -65,7 +65,11 @@ namespace Galletix.Tests
             // The balance left is 50; the 100 asked for is split by the manager's rule, ceil(100 / 50) = 2 units from the balance.
             Assert.True(Order(4, (1, 10)));
 
-            Assert.Equal(new[] { (1, 50.0, 5), (1, 20.0, 2), (2, 80.0, 8) },
+            // With a balance of 5 left, ceil(20 / 5) = 4 is more than the line's 2 units: the line goes whole to the balance, and no empty part is saved.
+            Execute("UPDATE commission_wholesale SET amount = 75");
+            Assert.True(Order(4, (2, 2)));
+
+            Assert.Equal(new[] { (1, 50.0, 5), (1, 20.0, 2), (2, 80.0, 8), (1, 20.0, 2) },
                 Rows<(int, double, int)>("SELECT type_purchase_wholesale_id, net_amount, quantity FROM wholesale_order ORDER BY wholesale_order_id"));
         }
 

@@ -86,7 +86,7 @@ namespace Galletix.Domain
 
             foreach (var item in orderWholesale.orderWholesaleDetail)
             {
-                var acount = (int)Math.Ceiling(item.SubtotalNetAmount / informationWholesale.Amount);
+                var acount = Math.Min((int)Math.Ceiling(item.SubtotalNetAmount / informationWholesale.Amount), item.Quantity);
                 if (acount > 0)
                 {
                     if (acount == item.Quantity)
@@ -128,7 +128,7 @@ namespace Galletix.Domain
             request1.StatusPurchase = "Evaluación";
             request1.TypePurchaseWholesaleId = 1;
             request1.TypePayment = "Saldo Disponible";
-            orders.Add(request1);
+            if (request1.orderWholesaleDetail.Count > 0) orders.Add(request1);
 
 
             request2.GrossAmount = request2.orderWholesaleDetail.Sum(s => s.SubtotalGrossAmount);
@@ -139,7 +139,7 @@ namespace Galletix.Domain
             request2.StatusPurchase = orderWholesale.StatusPurchase;
             request2.TypePurchaseWholesaleId = 2;
             request2.TypePayment = orderWholesale.TypePayment;
-            orders.Add(request2);
+            if (request2.orderWholesaleDetail.Count > 0) orders.Add(request2);
 
             return orders;
         }
