@@ -257,7 +257,7 @@ namespace Galletix.Domain
         public string GetMovementOfCommitteesForReport(RequestMovementOfCommitteesForReport request)
         {
             var dataExport = _movementOfCommitteesDAL.GetMovementOfCommitteesForReport(request);
-            string myName = DateTime.Now.ToString("ddMMyyyy_HHmmss") + ".xlsx";
+            string myName = DateTime.Now.ToString("ddMMyyyy_HHmmss_") + Guid.NewGuid().ToString("N") + ".xlsx";
             string path_export = Path.Combine(Directory.GetCurrentDirectory(), "StaticFiles/ReportMovementOfCommittees") + "/" + myName;
 
             IWorkbook workbook = new XSSFWorkbook();

@@ -246,9 +246,9 @@ public class UserCommissionManager{
     public string GetReportNetworkWithCommission(RequestCommissionPeriodId request){
         List<ReportNetworkWithCommission> list =  _userCommissionDAL.GetReportNetworkWithCommission(request.CommissionPeriodId);
 
-        // The file name comes from the local time down to the second, so two exports in the same
-        // second overwrite each other through FileMode.Create.
-        string namefile = DateTime.Now.ToString("ddMMyyyy_HHmmss") + ".xlsx";
+        // The file name is the local time down to the second and a new Guid, so two exports in the
+        // same second don't overwrite each other through FileMode.Create.
+        string namefile = DateTime.Now.ToString("ddMMyyyy_HHmmss_") + Guid.NewGuid().ToString("N") + ".xlsx";
         string pathBase = Path.Combine(Directory.GetCurrentDirectory(), "StaticFiles/ReportCommission");
         string pathfinal = pathBase + "/" + namefile;
 
@@ -365,7 +365,7 @@ public class UserCommissionManager{
     public string GetReportGeneralCommission(RequestCommissionPeriodId request){
         List<ReportGeneralCommission> list =  _userCommissionDAL.GetReportGeneralCommission(request.CommissionPeriodId);
 
-        string namefile = DateTime.Now.ToString("ddMMyyyy_HHmmss") + ".xlsx";
+        string namefile = DateTime.Now.ToString("ddMMyyyy_HHmmss_") + Guid.NewGuid().ToString("N") + ".xlsx";
         string pathBase = Path.Combine(Directory.GetCurrentDirectory(), "StaticFiles/ReportCommission");
         string pathfinal = pathBase + "/" + namefile;
 
@@ -418,8 +418,7 @@ public class UserCommissionManager{
                 }
             }
         }
-        // The file is written the same way as the network report, including overwriting when two
-        // exports fall in the same second.
+        // The file is named and written the same way as the network report.
         using (var fileStream = new FileStream(pathfinal, FileMode.Create, FileAccess.Write)){
             workbook.Write(fileStream);
         }
