@@ -1,6 +1,6 @@
 #!/usr/bin/env bash
 # Installs and starts PostgreSQL, sets the password of the user that DB_CONNECTION names, and creates
-# its database from 004_GalletixData/schema.sql when it does not exist yet. Safe to run again.
+# its database from GalletixData/schema.sql when it does not exist yet. Safe to run again.
 set -euo pipefail
 cd "$(dirname "$0")"
 DB_CONNECTION="${DB_CONNECTION:-Host=localhost;Username=postgres;Password=postgres;Database=galletix}"
@@ -17,5 +17,5 @@ sql() { runuser -u postgres -- psql -v ON_ERROR_STOP=1 -qtA "$@"; }
 sql -c "ALTER ROLE \"$user\" PASSWORD '$password'"
 if [ -z "$(sql -c "SELECT 1 FROM pg_database WHERE datname = '$database'")" ]; then
     sql -c "CREATE DATABASE \"$database\""
-    sql -d "$database" <004_GalletixData/schema.sql
+    sql -d "$database" <GalletixData/schema.sql
 fi
