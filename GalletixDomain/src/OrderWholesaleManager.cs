@@ -1,6 +1,7 @@
 using Galletix.Data.Interfaces;
 using Galletix.Entities;
 using Galletix.Entities.Request;
+using Galletix.Utility;
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -47,7 +48,7 @@ namespace Galletix.Domain
                     return new ResponseOrderWholesale { Message = message, Status = false };
                 }
 
-                if (orderWholesale.TypePurchaseWholesaleId == 4)
+                if (orderWholesale.TypePurchaseWholesaleId == (int)Enumerators.TypePurchase.SaldoyAdicional)
                 {
                     var informationWholesales = _storeDAL.GetIndexInformationWholesale(orderWholesale.StoreId);
                     if (orderWholesale.NetAmount > informationWholesales.Amount)
@@ -60,7 +61,7 @@ namespace Galletix.Domain
                     }
                     else
                     {
-                        orderWholesale.TypePurchaseWholesaleId = 1;
+                        orderWholesale.TypePurchaseWholesaleId = (int)Enumerators.TypePurchase.SaldoDisponible;
                         SaveOrderWholesale(orderWholesale);
                     }
                 }
@@ -126,7 +127,7 @@ namespace Galletix.Domain
             request1.WarehouseId = orderWholesale.WarehouseId;
             request1.StoreId = orderWholesale.StoreId;
             request1.StatusPurchase = "Evaluación";
-            request1.TypePurchaseWholesaleId = 1;
+            request1.TypePurchaseWholesaleId = (int)Enumerators.TypePurchase.SaldoDisponible;
             request1.TypePayment = "Saldo Disponible";
             if (request1.orderWholesaleDetail.Count > 0) orders.Add(request1);
 
@@ -137,7 +138,7 @@ namespace Galletix.Domain
             request2.WarehouseId = orderWholesale.WarehouseId;
             request2.StoreId = orderWholesale.StoreId;
             request2.StatusPurchase = orderWholesale.StatusPurchase;
-            request2.TypePurchaseWholesaleId = 2;
+            request2.TypePurchaseWholesaleId = (int)Enumerators.TypePurchase.CompraAdicional;
             request2.TypePayment = orderWholesale.TypePayment;
             if (request2.orderWholesaleDetail.Count > 0) orders.Add(request2);
 
