@@ -87,10 +87,10 @@ namespace Galletix.Domain
 
             foreach (var item in orderWholesale.orderWholesaleDetail)
             {
-                var acount = Math.Min((int)Math.Ceiling(item.SubtotalNetAmount / informationWholesale.Amount), item.Quantity);
-                if (acount > 0)
+                var balanceQuantity = Math.Min((int)Math.Ceiling(item.SubtotalNetAmount / informationWholesale.Amount), item.Quantity);
+                if (balanceQuantity > 0)
                 {
-                    if (acount == item.Quantity)
+                    if (balanceQuantity == item.Quantity)
                     {
                         request1.orderWholesaleDetail.Add(item);
                     }
@@ -99,18 +99,18 @@ namespace Galletix.Domain
                         var detail1 = new RequestOrderWholesale.OrderWholesaleDetail
                         {
                             ProductId = item.ProductId,
-                            Quantity = acount,
-                            SubtotalGrossAmount = (item.SubtotalGrossAmount / item.Quantity) * acount,
-                            SubtotalNetAmount = (item.SubtotalNetAmount / item.Quantity) * acount
+                            Quantity = balanceQuantity,
+                            SubtotalGrossAmount = (item.SubtotalGrossAmount / item.Quantity) * balanceQuantity,
+                            SubtotalNetAmount = (item.SubtotalNetAmount / item.Quantity) * balanceQuantity
                         };
                         request1.orderWholesaleDetail.Add(detail1);
-                        var accounr2 = item.Quantity - acount;
+                        var additionalQuantity = item.Quantity - balanceQuantity;
                         var detail2 = new RequestOrderWholesale.OrderWholesaleDetail
                         {
                             ProductId = item.ProductId,
-                            Quantity = accounr2,
-                            SubtotalGrossAmount = (item.SubtotalGrossAmount / item.Quantity) * accounr2,
-                            SubtotalNetAmount = (item.SubtotalNetAmount / item.Quantity) * accounr2
+                            Quantity = additionalQuantity,
+                            SubtotalGrossAmount = (item.SubtotalGrossAmount / item.Quantity) * additionalQuantity,
+                            SubtotalNetAmount = (item.SubtotalNetAmount / item.Quantity) * additionalQuantity
                         };
                         request2.orderWholesaleDetail.Add(detail2);
                     }
