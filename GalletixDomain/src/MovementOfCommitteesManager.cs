@@ -28,7 +28,7 @@ namespace Galletix.Domain
 
         public GetMovementOfCommitteesPagination GetMovementOfCommitteesForUser(RequestMovementOfCommittees request)
         {
-            var count = (double)(_movementOfCommitteesDAL.GetCountMovementOfCommitteesForUser(request) / (double)request.size);
+            var count = _movementOfCommitteesDAL.GetCountMovementOfCommitteesForUser(request) / (double)request.size;
 
             GetMovementOfCommitteesPagination movementOfCommittees = new GetMovementOfCommitteesPagination
             {
@@ -138,7 +138,7 @@ namespace Galletix.Domain
         }
         public GetMovementOfCommitteesPaginationForAdmin GetMovementOfCommitteesForAdmin(RequestMovementOfCommitteesForAdmin request)
         {
-            var count = (double)(_movementOfCommitteesDAL.GetCountMovementOfCommitteesForAdmin(request) / (double)request.size);
+            var count = _movementOfCommitteesDAL.GetCountMovementOfCommitteesForAdmin(request) / (double)request.size;
 
             GetMovementOfCommitteesPaginationForAdmin movementOfCommittees = new GetMovementOfCommitteesPaginationForAdmin
             {
@@ -228,14 +228,9 @@ namespace Galletix.Domain
                         CommissionPeriodId = request.CommissionPeriodId,
                         CreationTime = DateTime.Now,
                         CreationUser = 1
-                    });
+                    }).ToList();
 
-                    var GetLastWeekList = ListToInsert.ToList();
-                    var parallelOptionGenerateExcel = new ParallelOptions()
-                    {
-                        MaxDegreeOfParallelism = (int)5
-                    };
-                    Parallel.ForEach(GetLastWeekList, parallelOptionGenerateExcel, group =>
+                    Parallel.ForEach(ListToInsert, new ParallelOptions { MaxDegreeOfParallelism = 5 }, group =>
                     {
                         _movementOfCommitteesDAL.SaveMovementOfCommitteesForAdmin(group);
                     });
@@ -250,8 +245,7 @@ namespace Galletix.Domain
 
         public DetailMovementOfCommittees GetDetailMovementOfCommittees(RequestMovementOfCommitteesId request)
         {
-            var detail = _movementOfCommitteesDAL.GetDetailMovementOfCommittees(request);
-            return detail;
+            return _movementOfCommitteesDAL.GetDetailMovementOfCommittees(request);
         }
 
         public string GetMovementOfCommitteesForReport(RequestMovementOfCommitteesForReport request)

@@ -195,9 +195,9 @@ namespace Galletix.Domain
 
         public GetWholesaleOrderHistoricalPagination GetWholesaleOrderHistorical(RequestOrderWholesaleByStore request)
         {
-            var count = (double)(_orderWholesaleDAL.CountWholesaleOrderHistorical(request) / (double)request.size);
+            var count = _orderWholesaleDAL.CountWholesaleOrderHistorical(request) / (double)request.size;
 
-            GetWholesaleOrderHistoricalPagination movementOfCommittees = new GetWholesaleOrderHistoricalPagination
+            return new GetWholesaleOrderHistoricalPagination
             {
                 TotalPages = (int)Math.Ceiling(count),
                 Page = request.number,
@@ -205,30 +205,28 @@ namespace Galletix.Domain
                 OrderWholesaleHistoricals = _orderWholesaleDAL.GetWholesaleOrderHistorical(request)
 
             };
-            return movementOfCommittees;
 
         }
 
         public GetWholesaleOrderForAdminPagination GetWholesaleOrderForAdmin(RequestOrderWholesaleByAdmin request)
         {
-            var count = (double)(_orderWholesaleDAL.GetCountWholesaleOrderForAdmin(request) / (double)request.size);
+            var count = _orderWholesaleDAL.GetCountWholesaleOrderForAdmin(request) / (double)request.size;
 
-            GetWholesaleOrderForAdminPagination movementOfCommittees = new GetWholesaleOrderForAdminPagination
+            return new GetWholesaleOrderForAdminPagination
             {
                 TotalPages = (int)Math.Ceiling(count),
                 Page = request.number,
                 Size = request.size,
                 OrderWholesaleForAdmins = _orderWholesaleDAL.GetWholesaleOrderForAdmin(request)
             };
-            return movementOfCommittees;
 
         }
 
         public GetDetailOrderWholesalePagination GetDetailWholesaleOrder(RequestOrderWholesaleDetailByOrderWholesaleId request)
         {
-            var count = (double)(_orderWholesaleDAL.GetCountDetailWholesaleOrder(request) / (double)request.size);
+            var count = _orderWholesaleDAL.GetCountDetailWholesaleOrder(request) / (double)request.size;
 
-            GetDetailOrderWholesalePagination movementOfCommittees = new GetDetailOrderWholesalePagination
+            return new GetDetailOrderWholesalePagination
             {
                 TotalPages = (int)Math.Ceiling(count),
                 Page = request.number,
@@ -236,7 +234,6 @@ namespace Galletix.Domain
                 OrderWholesaleDetailByWholesaleOrderIds = _orderWholesaleDAL.GetDetailWholesaleOrder(request)
 
             };
-            return movementOfCommittees;
 
         }
 

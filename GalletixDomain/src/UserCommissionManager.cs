@@ -226,10 +226,10 @@ public class UserCommissionManager{
     public GetUserCommissionPagination GetUserCommissionForAdmin (RequestUserCommissionForAdmin request){
         
         int countCommissions = _userCommissionDAL.CountCommissionForAdmin(request);
-        // The casts to double prevent integer division, so a partial last page still counts, for
+        // The cast to double prevents integer division, so a partial last page still counts, for
         // example 45 rows at size 10 give ceil(4.5) = 5 pages. A size of zero gives infinity or
         // NaN, and the int cast of that result is not meaningful.
-        double divisionTotalPages = (double) countCommissions / (double) request.size;
+        double divisionTotalPages = (double) countCommissions / request.size;
         int totalPages = (int) Math.Ceiling(divisionTotalPages);
 
         GetUserCommissionPagination data = new(){
