@@ -230,9 +230,9 @@ namespace Galletix.Domain
                         CreationUser = 1
                     }).ToList();
 
-                    Parallel.ForEach(ListToInsert, new ParallelOptions { MaxDegreeOfParallelism = 5 }, group =>
+                    Parallel.ForEach(ListToInsert, new ParallelOptions { MaxDegreeOfParallelism = 5 }, movement =>
                     {
-                        _movementOfCommitteesDAL.SaveMovementOfCommitteesForAdmin(group);
+                        _movementOfCommitteesDAL.SaveMovementOfCommitteesForAdmin(movement);
                     });
                 }
             }
@@ -251,12 +251,12 @@ namespace Galletix.Domain
         public string GetMovementOfCommitteesForReport(RequestMovementOfCommitteesForReport request)
         {
             var dataExport = _movementOfCommitteesDAL.GetMovementOfCommitteesForReport(request);
-            string myName = DateTime.Now.ToString("ddMMyyyy_HHmmss_") + Guid.NewGuid().ToString("N") + ".xlsx";
-            string path_export = Path.Combine(Directory.GetCurrentDirectory(), "StaticFiles/ReportMovementOfCommittees") + "/" + myName;
+            string fileName = DateTime.Now.ToString("ddMMyyyy_HHmmss_") + Guid.NewGuid().ToString("N") + ".xlsx";
+            string path_export = Path.Combine(Directory.GetCurrentDirectory(), "StaticFiles/ReportMovementOfCommittees") + "/" + fileName;
 
             IWorkbook workbook = new XSSFWorkbook();
             ISheet _sheet = workbook.CreateSheet("Billetera");
-            var r = _sheet.CreateRow(0);
+            var headerRow = _sheet.CreateRow(0);
 
             var properties = typeof(MovementOfCommitteesForReport).GetProperties();
             var propertyCount = properties.Length - 3;
@@ -271,10 +271,10 @@ namespace Galletix.Domain
 
             for (var j = 0; j < propertyCount; j++)
             {
-                var cell = r.CreateCell(j);
+                var cell = headerRow.CreateCell(j);
                 cell.SetCellValue(GetDisplayNameReport(j));
                 cell.CellStyle = headerStyle;
-                _sheet.SetColumnWidth(j, SetWidthColumnReport(j) * 256);
+                _sheet.SetColumnWidth(j, GetWidthColumnReport(j) * 256);
             }
 
             for (int i = 0; i < dataExport.Count; i++)
@@ -304,10 +304,10 @@ namespace Galletix.Domain
             {
                 workbook.Write(SaveAsStream);
             }
-            return myName;
+            return fileName;
         }
 
-        private int SetWidthColumnReport(int i)
+        private int GetWidthColumnReport(int i)
         {
             Dictionary<int, int> table = new Dictionary<int, int>()
             {

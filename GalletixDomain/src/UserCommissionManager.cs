@@ -51,8 +51,8 @@ public class UserCommissionManager{
         
         // Each purchase is handled on its own thread, up to five at once, and the level table is
         // shared between them, so it must only ever be read here.
-        Parallel.ForEach(listPurchasesForPatron, new ParallelOptions { MaxDegreeOfParallelism = 5 }, group => {
-            ProcessPatronBonus(group, requestRecalculation.CommissionPeriodId, dictionaryPatronBonus);
+        Parallel.ForEach(listPurchasesForPatron, new ParallelOptions { MaxDegreeOfParallelism = 5 }, purchase => {
+            ProcessPatronBonus(purchase, requestRecalculation.CommissionPeriodId, dictionaryPatronBonus);
         });
         return true;
 	}
@@ -136,8 +136,8 @@ public class UserCommissionManager{
 
         List<PurchasesForRetirementBonus> listPurchasesForRetirement =_purchaseDAL.GetPurchasesForRetirementBonus(requestRecalculation.CommissionPeriodId);
         
-        Parallel.ForEach(listPurchasesForRetirement, new ParallelOptions { MaxDegreeOfParallelism = 5 }, group => {
-            ProcessRetirementBonus(group, requestRecalculation.CommissionPeriodId, dictionaryRetirement);
+        Parallel.ForEach(listPurchasesForRetirement, new ParallelOptions { MaxDegreeOfParallelism = 5 }, purchase => {
+            ProcessRetirementBonus(purchase, requestRecalculation.CommissionPeriodId, dictionaryRetirement);
         });
 
         return true;
@@ -281,7 +281,7 @@ public class UserCommissionManager{
 
             // Column width is set in units of 1/256 of a character, so each table value is a width
             // in characters.
-            excelSheet.SetColumnWidth(columna,SetWidthColumnReportNetworkWithCommission(columna)*256);
+            excelSheet.SetColumnWidth(columna,GetWidthColumnReportNetworkWithCommission(columna)*256);
         }
 
 
@@ -321,7 +321,7 @@ public class UserCommissionManager{
     }
 
 
-    private int SetWidthColumnReportNetworkWithCommission(int i){
+    private int GetWidthColumnReportNetworkWithCommission(int i){
         
         Dictionary<int, int> widthColumn= new(){
             {0 , 20},
@@ -393,7 +393,7 @@ public class UserCommissionManager{
             cell.SetCellValue(GetDisplayNameReportGeneralCommission(columna));
             cell.CellStyle = headerCellStyle;
 
-            excelSheet.SetColumnWidth(columna,SetWidthColumnReportGeneralCommission(columna)*256);
+            excelSheet.SetColumnWidth(columna,GetWidthColumnReportGeneralCommission(columna)*256);
         }
 
 
@@ -427,7 +427,7 @@ public class UserCommissionManager{
     }
 
 
-    private int SetWidthColumnReportGeneralCommission(int i){
+    private int GetWidthColumnReportGeneralCommission(int i){
         
         Dictionary<int, int> widthColumn= new(){
             {0 , 20},
